@@ -33,16 +33,16 @@ namespace DrifterSprintFix
         // yields nothing.
         private static string GetStateTypeName(SkillDef d)
         {
-            string n = "";
+            string name = "";
             try
             {
                 System.Type t = d.activationState.stateType;
-                if (t != null) n = t.Name;
+                if (t != null) name = t.Name;
             }
             catch { }
 
             // The private field is read only when stateType is null or throws.
-            if (string.IsNullOrEmpty(n))
+            if (string.IsNullOrEmpty(name))
             {
                 try
                 {
@@ -50,22 +50,22 @@ namespace DrifterSprintFix
                     System.Reflection.FieldInfo f = state.GetType().GetField(
                         "_typeName", System.Reflection.BindingFlags.NonPublic |
                         System.Reflection.BindingFlags.Instance);
-                    if (f != null) n = f.GetValue(state) as string ?? "";
+                    if (f != null) name = f.GetValue(state) as string ?? "";
                 }
                 catch { }
             }
-            return n;
+            return name;
         }
 
         private static bool IsTarget(string typeName, string skillName)
         {
             for (int j = 0; j < Targets.Length; j++)
             {
-                string h = Targets[j];
+                string target = Targets[j];
                 if (!string.IsNullOrEmpty(typeName) &&
-                    typeName.IndexOf(h, System.StringComparison.OrdinalIgnoreCase) >= 0) return true;
+                    typeName.IndexOf(target, System.StringComparison.OrdinalIgnoreCase) >= 0) return true;
                 if (!string.IsNullOrEmpty(skillName) &&
-                    skillName.IndexOf(h, System.StringComparison.OrdinalIgnoreCase) >= 0) return true;
+                    skillName.IndexOf(target, System.StringComparison.OrdinalIgnoreCase) >= 0) return true;
             }
             return false;
         }
